@@ -1,5 +1,5 @@
 // Stand-in for the Zebra Link-OS SDK (Zebra.Sdk.Comm, Zebra.Sdk.Printer.Discovery) and for the USB printer:
-// a printer is a usblp device node lp0, lp1, ... in /dev/usb, or in the folder that ZEBRA_USB_DIR names.
+// a printer is a node lp0, lp1, ... in /dev/usb or in the folder ZEBRA_USB_DIR names.
 using System;
 using System.IO;
 using System.Linq;

@@ -33,20 +33,27 @@ namespace ConsoleApp2
             Console.WriteLine($"File: {e.FullPath} {e.ChangeType}");
 
 
-            foreach (string line in File.ReadAllLines(e.FullPath))
+            try
             {
-                if (line != "Labornummer;Test-ID;Test")
+                foreach (string line in File.ReadAllLines(e.FullPath))
                 {
-                    string[] lineParts = line.Split(';');
-                    string pNumber = lineParts[0];
-                    string activationCode = lineParts[1];
-                    string panel = lineParts[2];
+                    if (line != "Labornummer;Test-ID;Test")
+                    {
+                        string[] lineParts = line.Split(';');
+                        string pNumber = lineParts[0];
+                        string activationCode = lineParts[1];
+                        string panel = lineParts[2];
 
-                    SendZplOverUsb(pNumber, activationCode, panel);
+                        SendZplOverUsb(pNumber, activationCode, panel);
+                    }
                 }
+                // Delete file once zpl has printed
+                File.Delete(e.FullPath);
             }
-            // Delete file once zpl has printed
-            File.Delete(e.FullPath);
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
 
             
         }
@@ -67,6 +74,7 @@ namespace ConsoleApp2
             catch (ConnectionException e)
             {
                 Console.WriteLine(e.ToString());
+                throw;
             }
             finally
             {
