@@ -1,7 +1,7 @@
 #!/bin/bash
 # End-to-end: the program keeps a CSV it fails to print, then prints one into lp0.
 cd "$(dirname "$0")/.." || exit 1
-dotnet build -v q -o "$PWD/bin" src/line_11.141_SM/E_Sendung/ConsoleApp2 >/dev/null || { echo "FAIL: build"; echo "0 passed, 1 failed"; exit 1; }
+dotnet build -v q -o "$PWD/bin" src/ConsoleApp2 >/dev/null || { echo "FAIL: build"; echo "0 passed, 1 failed"; exit 1; }
 tmp=$(mktemp -d) dir='C:\Users\Station User\Desktop\Blood Lab 1 FTP\Bloodsuite'
 mkdir "$tmp/$dir" "$tmp/usb" && ln -s "$tmp/p/lp0" "$tmp/usb/"
 (cd "$tmp" && ZEBRA_USB_DIR="$tmp/usb" exec dotnet "$OLDPWD/bin/ConsoleApp2.dll") >"$tmp/out" & pid=$!
