@@ -41,10 +41,10 @@ namespace ConsoleApp2
                     {
                         string[] lineParts = line.Split(';');
                         string pNumber = lineParts[0];
-                        string activationCode = lineParts[1];
+                        string testId = lineParts[1];
                         string panel = lineParts[2];
 
-                        SendZplOverUsb(pNumber, activationCode, panel);
+                        SendZplOverUsb(pNumber, testId, panel);
                     }
                 }
                 // Delete file once zpl has printed
@@ -58,7 +58,7 @@ namespace ConsoleApp2
             
         }
 
-        static void SendZplOverUsb(string pNumber, string activationCode, string panel)
+        static void SendZplOverUsb(string pNumber, string testId, string panel)
         {
             Connection printer = new UsbConnection(UsbDiscoverer.GetZebraUsbPrinters()[0].ToString());
 
@@ -67,7 +67,7 @@ namespace ConsoleApp2
                 printer.Open();
                 string zpl = "^XA^PW319^FT29,106^A0N,29,28^FH\\^FD%Test%^FS^FT210,43^A0N,33,33^FH\\^FDHS^FS^BY2,3,30^FT29,77^BCN,,N,N^FD>:%Labornummer%^FS^FT29,43^A0N,33,33^FH\\^FD%Labornummer%^FS^FT177,106^A0N,29,28^FH\\^FD%Test-ID%^FS^PQ1,0,1,Y^XZ";
                 zpl = zpl.Replace("%Test%", panel);
-                zpl = zpl.Replace("%Test-ID%", activationCode);
+                zpl = zpl.Replace("%Test-ID%", testId);
                 zpl = zpl.Replace("%Labornummer%", pNumber);
                 printer.Write(Encoding.UTF8.GetBytes(zpl));
             }
